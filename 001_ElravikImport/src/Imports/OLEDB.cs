@@ -1,0 +1,32 @@
+using System;
+using System.Data;
+using System.Data.OleDb;
+
+namespace Elravik.Import.Imports
+{
+    /// <summary>
+    /// Fills Result from an OLE DB query. Failures are rethrown with an "OLEDB: " prefix.
+    /// </summary>
+    internal class OLEDB
+    {
+        public static void Import(ImportResult importResult)
+        {
+            importResult.Result = new DataTable();
+            try
+            {
+                OleDbConnection conn = new OleDbConnection(importResult.ScriptInfo.ConnectionString);
+                OleDbCommand sqlCom = new OleDbCommand(importResult.ScriptInfo.SQLScript, conn);
+                conn.Open();
+                OleDbDataAdapter adapter = new OleDbDataAdapter(sqlCom);
+                adapter.Fill(importResult.Result);
+                // If Open or Fill throws, these cleanup calls are skipped.
+                conn.Close();
+                adapter.Dispose();
+            }
+            catch (Exception ex)
+            {
+                throw new Exception("OLEDB: " + ex.Message);
+            }
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Data;
+using System.Data.OleDb;
+using System.Data.Odbc;
+using System.Text.RegularExpressions;
+using Elravik.Import.Entities;
+
+
+namespace Elravik.Import.Methods
+{
+    /// <summary>
+    /// Copies one cell from a given 1-based row into the target column of that row and every row
+    /// after it.
+    /// </summary>
+    internal class CollectRow
+    {
+
+        // Execute CollectRow(Cut, 4)
+
+        public static void Execute(string method, DataTable dt, string columnName)
+        {
+            string columnName01 = "";
+            int rowNumber = 0;
+
+            #region CollectRow(Cut, 4)
+
+            // More than ten digits or a value above int.MaxValue makes ToInt32 throw.
+            string regex = @"^CollectRow[(]\s*(.{1,100})\s*[,]\s*(\d{1,11})\s*[)]$";
+            MatchCollection ms = Regex.Matches(method, regex, RegexOptions.Singleline);
+
+            foreach (Match m in ms)
+            {
+                columnName01 = m.Groups[1].Value;
+                rowNumber = Convert.ToInt32(m.Groups[2].Value);
+            }
+
+            #endregion
+
+            string valueContent = "";
+
+            for (int i = 0; i < dt.Rows.Count; i++)
+            {
+                // Row 0 or a row past the end never matches, so every row is set to an empty
+                // string.
+                if (i == (rowNumber - 1))
+                {
+                    valueContent = dt.Rows[i][columnName01].ToString();
+                }
+                dt.Rows[i][columnName] = valueContent;
+            }
+        }
+    }
+}
