@@ -89,7 +89,7 @@ namespace Elravik.Import
                             if (importResult.ScriptInfo.VHFAPI.EndPoint == "a46aagvhfkontos-summarised")
                                 Elravik.Import.API.VHFAPI_BALANCES.Import(importResult);
                             else if (importResult.ScriptInfo.VHFAPI.EndPoint == "general-ledger-transactions")
-                                Elravik.Import.API.VHFAPI_TRANSACTIONS.Import(importResult);
+                                Elravik.Import.VHFAPI_TRANSACTIONS.Import(importResult);
                             else
                                 throw new Exception("API endpoint '" + importResult.ScriptInfo.VHFAPI.EndPoint + "' is not valid!");
                         }

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Data.Odbc;
 using System.Text.RegularExpressions;
-using Elravik.Import.Entities;
 
 
 namespace Elravik.Import.Methods

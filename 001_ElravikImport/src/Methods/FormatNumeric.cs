@@ -4,7 +4,6 @@ using System.Data.OleDb;
 using System.Data.Odbc;
 using System.Globalization;
 using System.Text.RegularExpressions;
-using Elravik.Import.Entities;
 
 
 namespace Elravik.Import.Methods

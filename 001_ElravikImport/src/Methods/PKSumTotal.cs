@@ -5,7 +5,6 @@ using System.Data.Odbc;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
 using System.Data.Common;
-using Elravik.Import.Entities;
 
 namespace Elravik.Import.Methods
 {

@@ -4,7 +4,6 @@ using System.Data.OleDb;
 using System.Data.Odbc;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
-using Elravik.Import.Entities;
 
 namespace Elravik.Import.Methods
 {
