@@ -428,6 +428,8 @@ public class ImportSettings
         SQL,
         File,
         API,
+        // The main window's name for the SQL sources, whose imports keep Settings like API ones.
+        AlliedApplications = SQL,
         Unknown
     }
 }

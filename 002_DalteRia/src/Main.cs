@@ -1,4 +1,4 @@
-using ImportSettings;
+using static DalteRia.ImportSettings;
 using Elravik.Import;
 using System;
 using System.Collections.Generic;
@@ -9,7 +9,7 @@ using System.Reflection;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using Import = ImportSettings.Import;
+using Import = DalteRia.ImportSettings.Import;
 
 namespace DalteRia
 {

@@ -1,4 +1,4 @@
-using ImportSettings;
+using static DalteRia.ImportSettings;
 
 namespace DalteRia {
     internal static class Program {

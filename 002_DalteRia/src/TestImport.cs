@@ -1,4 +1,4 @@
-using ImportSettings;
+using static DalteRia.ImportSettings;
 using Elravik.Import;
 using System.Data;
 using System.Diagnostics;
