@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DalteRia;
+using Xunit;
+
+namespace Elravik.Tests
+{
+    /// <summary>
+    /// The desktop tests share settings.json, the stand-in service file and the forms' thread, so
+    /// they run one at a time.
+    /// </summary>
+    [CollectionDefinition("Desktop", DisableParallelization = true)]
+    public class DesktopCollection
+    {
+    }
+
+    internal static class Desktop
+    {
+        public const string ServiceName = "Elravik API Connect Service";
+        public static readonly string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AppSettings.ApplicationDataFolder);
+        public static readonly string SettingsFile = Path.Combine(DataFolder, "settings.json");
+
+        /// <summary>Writes settings.json and the stand-in SCM file ("Stopped", "Running", or null for not installed).</summary>
+        public static void Prepare(List<ImportSettings.Import> imports, string? serviceState = "Stopped")
+        {
+            string serviceFile = Path.Combine(Path.GetTempPath(), "elravik-tests-services.txt");
+            Environment.SetEnvironmentVariable("SERVICE_CONTROL_FILE", serviceFile);
+            File.WriteAllText(serviceFile, serviceState == null ? "" : ServiceName + "\t" + serviceState + "\n");
+            ImportSettingsHandler.SaveSettings(imports);
+        }
+
+        /// <summary>The main window as Program starts it, shown so that its list selects the first row.</summary>
+        public static Main ShowMain()
+        {
+            var main = new Main();
+            main.Show();
+            Application.DoEvents();
+            return main;
+        }
+
+        public static ImportSettings.Import NewImport(string name, string type, string script = "") => new ImportSettings.Import { Name = name, Type = type, Script = script };
+
+        public static T Get<T>(object form, string field) => (T)form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(form)!;
+
+        public static void Call(object form, string method, params object?[] args) =>
+            form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, args.Length == 0 ? null : args);
+
+        /// <summary>
+        /// Runs the action; each modal window it opens is handed to answer, which may fill it in and
+        /// returns the result it is closed with. Returns each window's caption and message.
+        /// </summary>
+        public static List<string> Modal(Action action, Func<Form, DialogResult> answer)
+        {
+            var seen = new List<string>();
+            var handled = new HashSet<Form>();
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) =>
+                {
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f.Modal && f.Visible && !handled.Contains(f)).ToList())
+                    {
+                        handled.Add(form);
+                        string message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) as string ?? "";
+                        seen.Add(form.Text + ": " + message);
+                        form.DialogResult = answer(form);
+                    }
+                };
+                timer.Start();
+                action();
+            }
+            return seen;
+        }
+
+        public static List<string> Modal(Action action, DialogResult answer = DialogResult.OK) => Modal(action, form => answer);
+    }
+}
