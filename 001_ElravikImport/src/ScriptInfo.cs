@@ -38,8 +38,8 @@ namespace Elravik.Import
         /// The value @"\t" is turned into a real tab by CSVSplit; only the first character of
         /// Delimiter and Wrapper is used there.
         /// </summary>
-        public string Delimiter { get; set; }
-        public string Wrapper { get; set; }
+        public string Delimiter { get; set; } = "";
+        public string Wrapper { get; set; } = "";
 
         #endregion
 
