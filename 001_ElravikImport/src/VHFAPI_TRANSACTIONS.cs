@@ -88,6 +88,8 @@ namespace Elravik.Import
                 }
                 Thread.Sleep(10);
             }
+            // Rethrows any exception from the request once it has finished.
+            requestTask.GetAwaiter().GetResult();
             // With no transactions the result is an empty table with no columns, not one with the
             // configured columns.
             if(ledgerTransactions.Count > 0)
@@ -147,6 +149,7 @@ namespace Elravik.Import
                     }
                     Thread.Sleep(10);
                 }
+                requestTask.GetAwaiter().GetResult();
                 
                 if (ledgerTransactions.Count > 0)
                 {
@@ -249,7 +252,7 @@ namespace Elravik.Import
             string account = importResult.ScriptInfo.VHFAPI.Accounts;
 
             var sbRequestURI = new StringBuilder();
-            sbRequestURI.Append("https://vhfapimanagementservice.azure-api.net/external-erp-api/v2/general-ledger-transactions");
+            sbRequestURI.Append(ApiHosts.VhfApiManagement + "/external-erp-api/v2/general-ledger-transactions");
             sbRequestURI.Append("?companyCode="); sbRequestURI.Append(companyId);
             sbRequestURI.Append("&accounts="); sbRequestURI.Append(account);
             // The filter values are appended without URL encoding and use inclusive ge/le bounds,
@@ -267,7 +270,7 @@ namespace Elravik.Import
             string account = importResult.ScriptInfo.VHFAPI.Accounts;
 
             var sbRequestURI = new StringBuilder();
-            sbRequestURI.Append("https://vhfapimanagementservice.azure-api.net/external-erp-api/v2/general-ledger-transactions");
+            sbRequestURI.Append(ApiHosts.VhfApiManagement + "/external-erp-api/v2/general-ledger-transactions");
             sbRequestURI.Append("?companyCode="); sbRequestURI.Append(companyId);
             sbRequestURI.Append("&accounts="); sbRequestURI.Append(account);
             sbRequestURI.Append("&filter=period"); sbRequestURI.Append(" eq ").Append(period);

@@ -81,7 +81,7 @@ namespace Elravik.Import.API
         {
             StringBuilder sb = new StringBuilder();
 
-            sb.Append("https://elravik-se.lunda.tech/api/connect/read/closingbalance?");
+            sb.Append(ApiHosts.LundaTech + "/api/connect/read/closingbalance?");
             sb.Append("$filter=");
 
             // The entity clause is joined to the period clause with "and" only when entities are

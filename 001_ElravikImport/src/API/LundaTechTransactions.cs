@@ -182,7 +182,7 @@ namespace Elravik.Import.API
         {
             StringBuilder sb = new StringBuilder();
 
-            sb.Append("https://elravik-se.lunda.tech/api/connect/read/transaction?");
+            sb.Append(ApiHosts.LundaTech + "/api/connect/read/transaction?");
             sb.Append("$filter=");
 
             if (!string.IsNullOrEmpty(entityIds))
@@ -211,7 +211,7 @@ namespace Elravik.Import.API
             StringBuilder sb = new StringBuilder();
 
             // Book dates are sent as yyyy-MM-dd with ge/le, so both window ends are inclusive.
-            sb.Append("https://elravik-se.lunda.tech/api/connect/read/transaction?");
+            sb.Append(ApiHosts.LundaTech + "/api/connect/read/transaction?");
             sb.Append("$filter=");
             sb.Append(_bookDateApiName);
             sb.Append(" ge ");

@@ -87,7 +87,7 @@ namespace Elravik.Import.API
 
             StringBuilder sb = new StringBuilder();
 
-            sb.Append("https://erp-integration-api.example/a46aagvhfkontos-summarised");
+            sb.Append(ApiHosts.VhfErpIntegration + "/a46aagvhfkontos-summarised");
             sb.Append("?companyCode=");
             sb.Append(companyId);
             sb.Append("&endPeriod=");
