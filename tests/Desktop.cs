@@ -21,15 +21,15 @@ namespace Elravik.Tests
     internal static class Desktop
     {
         public const string ServiceName = "Elravik API Connect Service";
+        public static readonly string ServiceFile = Path.Combine(Path.GetTempPath(), "elravik-tests-services.txt");
         public static readonly string DataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AppSettings.ApplicationDataFolder);
         public static readonly string SettingsFile = Path.Combine(DataFolder, "settings.json");
 
         /// <summary>Writes settings.json and the stand-in SCM file ("Stopped", "Running", or null for not installed).</summary>
         public static void Prepare(List<ImportSettings.Import> imports, string? serviceState = "Stopped")
         {
-            string serviceFile = Path.Combine(Path.GetTempPath(), "elravik-tests-services.txt");
-            Environment.SetEnvironmentVariable("SERVICE_CONTROL_FILE", serviceFile);
-            File.WriteAllText(serviceFile, serviceState == null ? "" : ServiceName + "\t" + serviceState + "\n");
+            Environment.SetEnvironmentVariable("SERVICE_CONTROL_FILE", ServiceFile);
+            File.WriteAllText(ServiceFile, serviceState == null ? "" : ServiceName + "\t" + serviceState + "\n");
             ImportSettingsHandler.SaveSettings(imports);
         }
 
@@ -41,6 +41,9 @@ namespace Elravik.Tests
             Application.DoEvents();
             return main;
         }
+
+        /// <summary>All controls of a form, nested ones too.</summary>
+        public static IEnumerable<Control> All(Control parent) => parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
 
         public static ImportSettings.Import NewImport(string name, string type, string script = "") => new ImportSettings.Import { Name = name, Type = type, Script = script };
 
@@ -66,7 +69,9 @@ namespace Elravik.Tests
                         handled.Add(form);
                         string message = form.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(form) as string ?? "";
                         seen.Add(form.Text + ": " + message);
-                        form.DialogResult = answer(form);
+                        DialogResult result = answer(form);
+                        if (result != DialogResult.None)
+                            form.DialogResult = result;
                     }
                 };
                 timer.Start();
