@@ -224,7 +224,9 @@ namespace Elravik.Tests
                 Assert.Equal(new[] { "20261202", "20261201" }, combo.Items.Cast<string>());
                 Assert.Equal("Error one\nok\nerror two\n", text.Text);
 
-                Desktop.Get<ToolStripTextBox>(logs, "toolStripTextBoxSearch").Text = "error";
+                var search = Desktop.Get<ToolStripTextBox>(logs, "toolStripTextBoxSearch");
+                Assert.Equal(200, search.TextBox.Width);
+                search.Text = "error";
                 var starts = new List<int>();
                 var seen = new List<string>();
                 for (int i = 0; i < 3; i++)

@@ -40,6 +40,8 @@ namespace DalteRia
         public ViewServiceLogs()
         {
             InitializeComponent();
+            // Mono does not keep the designer's Size of the search box (it lays it out 1 px wide), only a minimum width; Windows looks the same either way.
+            toolStripTextBoxSearch.TextBox.MinimumSize = new Size(200, 0);
 
             // LoadLogs selects the first item, which raises SelectedIndexChanged and loads the
             // newest log's text during construction.
