@@ -14,8 +14,38 @@ namespace Elravik.Tests
     /// they run one at a time.
     /// </summary>
     [CollectionDefinition("Desktop", DisableParallelization = true)]
-    public class DesktopCollection
+    public class DesktopCollection : ICollectionFixture<DesktopCollection.UserFiles>
     {
+        /// <summary>
+        /// Moves the user's settings.json and ServiceLog*.txt out of the program's data folder before
+        /// the desktop tests and puts them back, unchanged, after them.
+        /// </summary>
+        public sealed class UserFiles : IDisposable
+        {
+            readonly string aside = Path.Combine(Path.GetTempPath(), "elravik-tests-aside-" + Guid.NewGuid().ToString("N"));
+
+            public UserFiles() => Move(Desktop.DataFolder, aside);
+
+            public void Dispose()
+            {
+                Move(aside, Desktop.DataFolder);
+                Directory.Delete(aside);
+            }
+
+            static IEnumerable<string> Files(string folder) => Directory.Exists(folder)
+                ? Directory.GetFiles(folder, "ServiceLog*.txt").Append(Path.Combine(folder, "settings.json")).Where(File.Exists)
+                : Enumerable.Empty<string>();
+
+            /// <summary>Replaces the files in to by those in from.</summary>
+            static void Move(string from, string to)
+            {
+                Directory.CreateDirectory(to);
+                foreach (string file in Files(to))
+                    File.Delete(file);
+                foreach (string file in Files(from))
+                    File.Move(file, Path.Combine(to, Path.GetFileName(file)));
+            }
+        }
     }
 
     internal static class Desktop
