@@ -209,8 +209,6 @@ namespace Elravik.Tests
         public void ServiceLogsListSearchRefreshAndDelete()
         {
             Desktop.Prepare(new List<ImportSettings.Import>(), serviceState: "Running");
-            foreach (string old in Directory.GetFiles(Desktop.DataFolder, "ServiceLog*.txt"))
-                File.Delete(old);
             string older = Path.Combine(Desktop.DataFolder, "ServiceLog20261201.txt"), newer = Path.Combine(Desktop.DataFolder, "ServiceLog20261202.txt");
             File.WriteAllText(older, "old day\n");
             File.SetLastWriteTime(older, DateTime.Now.AddDays(-1));
