@@ -76,7 +76,7 @@ namespace Elravik.Tests
         [Fact]
         public void VhfWrongApiKeyIsAnError()
         {
-            foreach (string endPoint in new[] { "EndPoint: general-ledger-transactions\nPeriod: 202611\n", "EndPoint: a46aagvhfkontos-summarised\nPeriod: 202611\n" })
+            foreach (string endPoint in new[] { "EndPoint: general-ledger-transactions\nPeriod: 202611\n", "EndPoint: general-ledger-transactions\nDateFrom: 2026-10-01\nDateTo: 2026-11-20\n", "EndPoint: a46aagvhfkontos-summarised\nPeriod: 202611\n" })
             {
                 var result = new ImportResult();
                 new Import.Import().ExecuteImport(result, Transactions.Replace("vhf-test-key", "wrong") + endPoint, "", "", true);
@@ -98,6 +98,13 @@ namespace Elravik.Tests
 
             var byDate = RunApi(Head + "Type: LTTransactions\nAccounts: 1000\nDateFrom: 2026-10-01\nDateTo: 2026-11-03\nColumns: entityQualifier,bookDate,amount\n");
             Assert.Equal(new[] { "E1|2026-10-15|3", "E1|2026-11-03|12.5" }, Rows(byDate));
+
+            // No accounts: the filter is only the periods, or only the dates and entities. A
+            // property that only a later row has gets its own column.
+            var noAccounts = RunApi(Head + "Type: LTTransactions\nPeriods: 202611\n");
+            Assert.Equal(new[] { "E1|1000|202611|2026-11-03|12.5|Coffee|", "E1|2000|202611|2026-11-28|-12.5|Coffee|", "E2|1000|202611|2026-11-04|7|Tea|P1" }, Rows(noAccounts));
+            var byDateNoAccounts = RunApi(Head + "Type: LTTransactions\nEntities: E2\nDateFrom: 2026-11-01\nDateTo: 2026-11-30\nColumns: accountQualifier,amount\n");
+            Assert.Equal(new[] { "1000|7" }, Rows(byDateNoAccounts));
 
             var balances = RunApi(Head + "Type: LTBalances\nEntities: E1\nPeriods: 202610,202611\n[1] [Entity]\n[2] [Account]\n[3] [Period]\n[4] [Balance]\n");
             Assert.Equal(new[] { "E1|1000|202611|250", "E1|1000|202610|237.5" }, Rows(balances));

@@ -14,10 +14,10 @@ namespace Elravik.Tests
         public static ImportResult Run(string script, string content, string fileName = "data.txt") =>
             Run(script, Encoding.UTF8.GetBytes(content), fileName);
 
-        public static ImportResult Run(string script, byte[] content, string fileName)
+        public static ImportResult Run(string script, byte[] content, string fileName, bool clean = true)
         {
             var result = new ImportResult();
-            new Import.Import().ExecuteImport(result, script, fileName, Convert.ToBase64String(content), true);
+            new Import.Import().ExecuteImport(result, script, fileName, Convert.ToBase64String(content), clean);
             return result;
         }
 

@@ -31,6 +31,14 @@ namespace Elravik.Tests
         }
 
         [Fact]
+        public void IndexedAddLeftAndAddRightSkipShortContent()
+        {
+            var rows = Import("[1] [A] [AddLeft('X', '00', 2, 2)]\n[2] [B] [AddRight('Y', '00', 2, 2)]\n", "1;1\n1100;1100\n");
+
+            Assert.Equal(new[] { "1|1", "X1100|1100Y" }, rows);
+        }
+
+        [Fact]
         public void FormattingAndArithmetic()
         {
             var culture = Thread.CurrentThread.CurrentCulture;
@@ -85,6 +93,28 @@ namespace Elravik.Tests
                 "H001||001|001|999||001", "D|1000|001|001|999|1000|001", "T999||001|001|999|1000|001",
                 "D|2000|001|001||1000|", "H002||002|001||1000|002", "D|3000|002|001||1000|002"
             }, rows);
+        }
+
+        [Fact]
+        public void CollectManyJoinsEachRunOnItsOwn()
+        {
+            var rows = Import("[1] [Rec]\n[2] [Forward] [Collect(Rec , 1, 3, Rec, 0, 1, 'H', M)]\n[3] [Backward] [CollectEOF(Rec, 1, 3, Rec , 0, 1, 'T', M)]\n",
+                "H001;;\nH002;;\nD1;;\nT003;;\nH004;;\nD2;;\nT005;;\nT006;;\n");
+
+            Assert.Equal(new[]
+            {
+                "H001||003", "H002||003", "D1|001 002|003", "T003|001 002|", "H004||006 005", "D2|004|006 005", "T005|004|", "T006|004|"
+            }, rows);
+        }
+
+        [Fact]
+        public void BlanksBeforeCommasAndAmpersandsAreNotPartOfColumnNames()
+        {
+            Assert.Equal(new[] { "1000|1000|yes|3|6" },
+                Import("[1] [Account]\n[2] [Copy]\n[3] [Same] [Compare(EQUAL, Account & Copy, 'yes')]\n[4] [Qty]\n[5] [Double] [Calculate(Qty , Qty, +)]\n", "1000;1000;;3;\n"));
+
+            var grouped = Import(Ledger + "[6] [Group] [PKSumGroup(False, Group , 'Sum', L, '', False, '')]\n", LedgerRows);
+            Assert.Equal("2024-01-03|3000|7|Sum|Sum A|", grouped[2]);
         }
 
         const string Ledger = "[1] [Date1]\n[2] [Account]\n[3] [Amount]\n[4] [Ref]\n[5] [Text]\n";

@@ -23,6 +23,16 @@ namespace Elravik.Tests
         }
 
         [Fact]
+        public void OneHandlerReadsTheSqlOfEachScript()
+        {
+            var handler = new CScriptInfoHandler();
+            const string Sql = "Name: Sql\nType: NPG\nImportVersion: 1.0\n#ScriptStart\n";
+
+            Assert.Contains("SELECT 1", handler.ReadScriptInfo(Sql + "SELECT 1\n#ScriptEnd\n").SQLScript);
+            Assert.Contains("SELECT 2", handler.ReadScriptInfo(Sql + "SELECT 2\n#ScriptEnd\n").SQLScript);
+        }
+
+        [Fact]
         public void WrongVersionIsAScriptError()
         {
             var e = Assert.Throws<Exception>(() => new Import.Import().GetScriptInfo("Name: X\nType: Delimited\nImportVersion: 2.0\n"));

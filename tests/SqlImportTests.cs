@@ -84,6 +84,16 @@ namespace Elravik.Tests
         }
 
         [Fact]
+        public void NpgFailedQueryReleasesItsConnection()
+        {
+            // One pooled connection: a query that fails must give it back for the next import.
+            var single = new NpgsqlConnectionStringBuilder(SqlTable.Connection) { MaxPoolSize = 1, Timeout = 3, ApplicationName = "elravik-pool-test" }.ConnectionString;
+
+            Assert.StartsWith("NPG: ", RunSql(Script("NPG", single, "no_such_column = 1")).GeneralException.ExceptionMessage);
+            Assert.Equal(new[] { "3000|1" }, Rows(RunSql(Script("NPG", single))));
+        }
+
+        [Fact]
         public void OdbcReadsThroughThePostgreSqlDriver()
         {
             var result = RunSql(Script("ODBC", Odbc()));

@@ -9,8 +9,7 @@ using System.Text;
 namespace Elravik.Import
 {
     /// <summary>
-    /// Parses the line-based import script into a ScriptInfo. An instance keeps state between
-    /// calls: _readSQLScript stays true after the first script that has one.
+    /// Parses the line-based import script into a ScriptInfo.
     /// </summary>
     public class CScriptInfoHandler
     {
@@ -23,6 +22,7 @@ namespace Elravik.Import
             script = Regex.Replace(script, @"([/][*].*?[*][/])", "", RegexOptions.Singleline);
             script = Regex.Replace(script, @"([]])\s*[+]\s*([[])", "$1$2", RegexOptions.Multiline);
             _scriptInfo = new ScriptInfo();
+            _readSQLScript = false;
             _scriptInfo.ColumnsSettings = new List<ScriptInfo.ColumnAndMethodsSettings>();
 
             // Type is read from the whole script before the line loop, because the VHFAPI and LT

@@ -59,7 +59,7 @@ namespace Elravik.Import
                     importResult.APIProcessingInfo.RequestDateFrom = (DateTime)dateFrom;
                     importResult.APIProcessingInfo.RequestDateTo = (DateTime)dateTo;
                 }
-                catch { }
+                catch { throw new Exception("Period must be in the form yyyyMM!"); }
                 GetByPeriod(importResult, period);
             }
         }
@@ -280,14 +280,14 @@ namespace Elravik.Import
 
         public static async Task<string> GetVHFAPI(string requestURI, string apiKey)
         {
-            // A new HttpClient is created per request; one range can issue many of these.
-            var client = new HttpClient();
+            // A new HttpClient is created per request and disposed with its response when it ends.
+            using var client = new HttpClient();
             client.DefaultRequestHeaders.Add("X-API-key", apiKey);
 
             try
             {
                 var request = new HttpRequestMessage(HttpMethod.Get, requestURI);
-                var response = await client.SendAsync(request);
+                using var response = await client.SendAsync(request);
                 // A non-success status throws, and the HttpRequestException is rethrown as a plain
                 // Exception that keeps only the message.
                 response.EnsureSuccessStatusCode();

@@ -28,8 +28,8 @@ namespace Elravik.Import.API
             // Add columns to table from first JObject
             if (jsonArray.Count > 0)
             {
-                // Columns come only from the first element, so a property that appears only in
-                // later elements has no column and writing it throws.
+                // The first element gives the column order; the loop below adds the columns of
+                // properties that appear only in later elements.
                 JObject firstObject = (JObject)jsonArray[0];
                 AddColumnsFromJObject(dataTable, firstObject, "");
             }
@@ -37,6 +37,7 @@ namespace Elravik.Import.API
             foreach (JToken jsonToken in jsonArray)
             {
                 JObject jsonObject = (JObject)jsonToken;
+                AddColumnsFromJObject(dataTable, jsonObject, "");
                 DataRow dataRow = dataTable.NewRow();
                 AddValuesFromJObject(dataRow, jsonObject, "");
                 dataTable.Rows.Add(dataRow);

@@ -15,8 +15,7 @@ namespace Elravik.Import.API
         /// </summary>
         public static string ConvertStringToOdataFilterStrings(string filterColumn, string filterValues)
         {
-            // Empty input gives an empty string, so callers that append " and " after it produce a
-            // dangling operator.
+            // Empty input gives an empty string; callers add the clause only when there are values.
             if (string.IsNullOrEmpty(filterValues))
                 return string.Empty;
 

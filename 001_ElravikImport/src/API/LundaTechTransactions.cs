@@ -190,10 +190,11 @@ namespace Elravik.Import.API
                 sb.Append(LundaTechCommon.ConvertStringToOdataFilterStrings(_entityApiName, entityIds));
                 sb.Append(" and ");
             }
-            // Accounts are appended unconditionally; with no accounts the filter contains "and
-            // and".
-            sb.Append(LundaTechCommon.ConvertStringToOdataFilterStrings(_accountApiName, accounts));
-            sb.Append(" and ");
+            if (!string.IsNullOrEmpty(accounts))
+            {
+                sb.Append(LundaTechCommon.ConvertStringToOdataFilterStrings(_accountApiName, accounts));
+                sb.Append(" and ");
+            }
             sb.Append(LundaTechCommon.ConvertStringToOdataFilterNumerics(_periodApiName, periods));
 
             if (!string.IsNullOrEmpty(columns))
@@ -220,15 +221,17 @@ namespace Elravik.Import.API
             sb.Append(_bookDateApiName);
             sb.Append(" le ");
             sb.Append(toDate.ToString("yyyy-MM-dd"));
-            sb.Append(" and ");
 
             if (!string.IsNullOrEmpty(entityIds))
             {
-                sb.Append(LundaTechCommon.ConvertStringToOdataFilterStrings(_entityApiName, entityIds));
                 sb.Append(" and ");
+                sb.Append(LundaTechCommon.ConvertStringToOdataFilterStrings(_entityApiName, entityIds));
             }
-            sb.Append(LundaTechCommon.ConvertStringToOdataFilterStrings(_accountApiName, accounts));
-            
+            if (!string.IsNullOrEmpty(accounts))
+            {
+                sb.Append(" and ");
+                sb.Append(LundaTechCommon.ConvertStringToOdataFilterStrings(_accountApiName, accounts));
+            }
 
             if (!string.IsNullOrEmpty(columns))
             {

@@ -38,7 +38,7 @@ namespace Elravik.Import.API
                 importResult.APIProcessingInfo.RequestDateFrom = myDateResult;
                 importResult.APIProcessingInfo.RequestDateTo = myDateResult;
             }
-            catch { }
+            catch { throw new Exception("Period must be in the form yyyyMM!"); }
             DataTable dt2 = new DataTable();
             List<VHFAPI_BALANCES_Model.Balance> balances = new List<VHFAPI_BALANCES_Model.Balance>();
 
@@ -98,14 +98,14 @@ namespace Elravik.Import.API
 
         public static async Task<string> GetVHFAPI(string requestURI, string apiKey)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             // The key is sent in the X-API-key header rather than as a bearer token.
             client.DefaultRequestHeaders.Add("X-API-key", apiKey);
 
             try
             {
                 HttpRequestMessage httpRequestMessage = new HttpRequestMessage(HttpMethod.Get, requestURI);
-                HttpResponseMessage httpResponse = await client.SendAsync(httpRequestMessage);
+                using HttpResponseMessage httpResponse = await client.SendAsync(httpRequestMessage);
                 httpResponse.EnsureSuccessStatusCode();
                 var content = await httpResponse.Content.ReadAsStringAsync();
                 return content;

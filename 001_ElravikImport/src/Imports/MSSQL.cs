@@ -15,15 +15,16 @@ namespace Elravik.Import.Imports
             importResult.Result = new DataTable();
             try
             {
-                SqlConnection conn = new SqlConnection(importResult.ScriptInfo.ConnectionString);
-                SqlCommand sqlCom = new SqlCommand(importResult.ScriptInfo.SQLScript, conn);
-                conn.Open();
-                SqlDataAdapter adapter = new SqlDataAdapter(sqlCom);
-                adapter.Fill(importResult.Result);
-                // Close and Dispose are only reached on success. If Fill throws, the connection is
-                // not closed by this method.
-                conn.Close();
-                adapter.Dispose();
+                // The connection is disposed, and so closed, also when Open or Fill throws.
+                using (SqlConnection conn = new SqlConnection(importResult.ScriptInfo.ConnectionString))
+                {
+                    SqlCommand sqlCom = new SqlCommand(importResult.ScriptInfo.SQLScript, conn);
+                    conn.Open();
+                    SqlDataAdapter adapter = new SqlDataAdapter(sqlCom);
+                    adapter.Fill(importResult.Result);
+                    conn.Close();
+                    adapter.Dispose();
+                }
             }
             catch (Exception ex)
             {

@@ -15,14 +15,16 @@ namespace Elravik.Import.Imports
             importResult.Result = new DataTable();
             try
             {
-                NpgsqlConnection conn = new NpgsqlConnection(importResult.ScriptInfo.ConnectionString);
-                NpgsqlCommand sqlCom = new NpgsqlCommand(importResult.ScriptInfo.SQLScript, conn);
-                conn.Open();
-                NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(sqlCom);
-                adapter.Fill(importResult.Result);
-                // If Open or Fill throws, these cleanup calls are skipped.
-                conn.Close();
-                adapter.Dispose();
+                // The connection is disposed, and so closed, also when Open or Fill throws.
+                using (NpgsqlConnection conn = new NpgsqlConnection(importResult.ScriptInfo.ConnectionString))
+                {
+                    NpgsqlCommand sqlCom = new NpgsqlCommand(importResult.ScriptInfo.SQLScript, conn);
+                    conn.Open();
+                    NpgsqlDataAdapter adapter = new NpgsqlDataAdapter(sqlCom);
+                    adapter.Fill(importResult.Result);
+                    conn.Close();
+                    adapter.Dispose();
+                }
             }
             catch (Exception ex)
             {

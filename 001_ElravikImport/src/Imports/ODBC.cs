@@ -14,14 +14,16 @@ namespace Elravik.Import.Imports
             importResult.Result = new DataTable();
             try
             {
-                OdbcConnection conn = new OdbcConnection(importResult.ScriptInfo.ConnectionString);
-                OdbcCommand sqlCom = new OdbcCommand(importResult.ScriptInfo.SQLScript, conn);
-                conn.Open();
-                OdbcDataAdapter adapter = new OdbcDataAdapter(sqlCom);
-                adapter.Fill(importResult.Result);
-                // If Open or Fill throws, these cleanup calls are skipped.
-                conn.Close();
-                adapter.Dispose();
+                // The connection is disposed, and so closed, also when Open or Fill throws.
+                using (OdbcConnection conn = new OdbcConnection(importResult.ScriptInfo.ConnectionString))
+                {
+                    OdbcCommand sqlCom = new OdbcCommand(importResult.ScriptInfo.SQLScript, conn);
+                    conn.Open();
+                    OdbcDataAdapter adapter = new OdbcDataAdapter(sqlCom);
+                    adapter.Fill(importResult.Result);
+                    conn.Close();
+                    adapter.Dispose();
+                }
             }
             catch (Exception ex)
             {

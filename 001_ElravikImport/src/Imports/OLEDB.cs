@@ -14,14 +14,16 @@ namespace Elravik.Import.Imports
             importResult.Result = new DataTable();
             try
             {
-                OleDbConnection conn = new OleDbConnection(importResult.ScriptInfo.ConnectionString);
-                OleDbCommand sqlCom = new OleDbCommand(importResult.ScriptInfo.SQLScript, conn);
-                conn.Open();
-                OleDbDataAdapter adapter = new OleDbDataAdapter(sqlCom);
-                adapter.Fill(importResult.Result);
-                // If Open or Fill throws, these cleanup calls are skipped.
-                conn.Close();
-                adapter.Dispose();
+                // The connection is disposed, and so closed, also when Open or Fill throws.
+                using (OleDbConnection conn = new OleDbConnection(importResult.ScriptInfo.ConnectionString))
+                {
+                    OleDbCommand sqlCom = new OleDbCommand(importResult.ScriptInfo.SQLScript, conn);
+                    conn.Open();
+                    OleDbDataAdapter adapter = new OleDbDataAdapter(sqlCom);
+                    adapter.Fill(importResult.Result);
+                    conn.Close();
+                    adapter.Dispose();
+                }
             }
             catch (Exception ex)
             {

@@ -234,11 +234,9 @@ namespace Elravik.Import.Imports
                         if (strLine.Substring(i, 1) != " " && strLine.Substring(i, 1) != "\t")
                             break;
                         // Removing the first character shifts the string, so i must stay at 0. The
-                        // "i--" cancels the loop's "i++"; the extra "i++" here then makes the net
-                        // step +1.
+                        // "i--" cancels the loop's "i++".
                         strLine = strLine.Substring(1, strLine.Length - 1);
                         i--;
-                        i++;
                     }
 
                     // Trim final blank chars

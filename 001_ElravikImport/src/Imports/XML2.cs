@@ -147,10 +147,10 @@ namespace Elravik.Import.Imports
                 // Two second-level nodes in a row with the same name, while both levels are open,
                 // flush the collected values into a new row, so consecutive siblings do not
                 // overwrite each other's values.
-                if (prevElementName == xr.Name && xr.Name == secondLevelString && isFirstLevelOpen && isSecondLevelOpen)
+                if (xr.NodeType == System.Xml.XmlNodeType.Element && prevElementName == xr.Name && xr.Name == secondLevelString && isFirstLevelOpen && isSecondLevelOpen)
                 {
                     // Zaltaci tag for prvni zanoreni
-                    dataTable.Rows.Add();
+                    dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                     foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                     {
                         dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
@@ -175,6 +175,20 @@ namespace Elravik.Import.Imports
                 if (xr.NodeType == System.Xml.XmlNodeType.EndElement && xr.Name == firstLevelString)
                 {
                     isFirstLevelOpen = false;
+
+                    // A second-level element still open here is self-closing or had its end tag
+                    // read past by a lookup; its row is added now, before the first-level values
+                    // are copied.
+                    if (isSecondLevelOpen)
+                    {
+                        dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
+                        foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
+                        {
+                            dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString();
+                            row["Value"] = "";
+                        }
+                        isSecondLevelOpen = false;
+                    }
 
                     // Zaltaci tag for prvni zanoreni
 
@@ -209,7 +223,7 @@ namespace Elravik.Import.Imports
                 if (xr.NodeType == System.Xml.XmlNodeType.EndElement && xr.Name == secondLevelString)
                 {
                     // Zaltaci bunka
-                    dataTable.Rows.Add();
+                    dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                     foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                     {
                         dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
@@ -226,7 +240,7 @@ namespace Elravik.Import.Imports
                 {
                     foreach (System.Data.DataRow row in dataTableFirstLevel.Rows)
                     {
-                        // FindXMLContent may advance the reader (Read, ReadInnerXml,
+                        // FindXMLContent may advance the reader (Read, ReadElementContentAsString,
                         // ReadToDescendant). Later rows in this loop, and the main loop itself,
                         // then continue from the moved position, which can skip nodes.
                         string value = FindXMLContent(xr, row["ElementAdress"].ToString(), row["Attribute"].ToString());
@@ -248,7 +262,6 @@ namespace Elravik.Import.Imports
                         }
                     }
                 }
-
 
             } // Hlavní cyklus zpracování
 
@@ -301,14 +314,13 @@ namespace Elravik.Import.Imports
                     {
                         if (attributeName != "")
                         {
-                            // A missing attribute makes the indexer return null rather than "".
-                            resultStr = xr[attributeName];
+                            resultStr = xr[attributeName] ?? "";
                         }
                         else
                         {
                             // With attributes present, the element's text is taken from the next
-                            // node after one Read. Without attributes, ReadInnerXml returns the
-                            // raw inner markup and moves the reader past the element.
+                            // node after one Read. Without attributes, ReadElementContentAsString
+                            // returns the decoded text and moves the reader past the element.
                             if (xr.HasAttributes)
                             {
                                 if (xr.Read())
@@ -318,7 +330,7 @@ namespace Elravik.Import.Imports
                             }
                             else
                             {
-                                resultStr = xr.ReadInnerXml();
+                                resultStr = xr.ReadElementContentAsString();
                             }
                         }
                         return resultStr;
@@ -336,7 +348,7 @@ namespace Elravik.Import.Imports
                             {
                                 if (attributeName != "")
                                 {
-                                    resultStr = xr[attributeName];
+                                    resultStr = xr[attributeName] ?? "";
                                 }
                                 else
                                 {
@@ -349,7 +361,7 @@ namespace Elravik.Import.Imports
                                     }
                                     else
                                     {
-                                        resultStr = xr.ReadInnerXml();
+                                        resultStr = xr.ReadElementContentAsString();
                                     }
                                 }
                             }

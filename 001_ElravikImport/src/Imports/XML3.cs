@@ -161,7 +161,7 @@ namespace Elravik.Import.Imports
                     if (secondLevelElementIndex > 0)
                     {
                         // Zaltaci tag for prvni zanoreni
-                        dataTable.Rows.Add();
+                        dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                         foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                         {
                             dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
@@ -178,10 +178,12 @@ namespace Elravik.Import.Imports
                                 }
                             }
                         }
-                        foreach (System.Data.DataRow rowDataTableFirstLevel in dataTableFirstLevel.Rows)
-                        {
-                            rowDataTableFirstLevel["Value"] = "";
-                        }
+                    }
+                    // A group without second-level elements gives no row, but its values are
+                    // cleared too, so they cannot carry into the next group.
+                    foreach (System.Data.DataRow rowDataTableFirstLevel in dataTableFirstLevel.Rows)
+                    {
+                        rowDataTableFirstLevel["Value"] = "";
                     }
                     // Resetovani pomocné proměnné pri pristím useku zpracování
                     if (secondLevelElementIndex == 2)
@@ -212,7 +214,7 @@ namespace Elravik.Import.Imports
                     if (secondLevelElementIndex == 2)
                     {
                         // Zaltaci bunka
-                        dataTable.Rows.Add();
+                        dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                         foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                         {
                             dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;

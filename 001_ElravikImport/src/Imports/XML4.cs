@@ -279,7 +279,7 @@ namespace Elravik.Import.Imports
                         {
                             levelCatch.Value = xr[attribute];
                         }
-                        else if (xr[attribute].Trim() != "")
+                        else if ((xr[attribute] ?? "").Trim() != "")
                         {
                             levelCatch.Value = levelCatch.Value + "|" + xr[attribute];
                         }

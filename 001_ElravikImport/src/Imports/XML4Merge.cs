@@ -135,7 +135,8 @@ namespace Elravik.Import.Imports
                 else if (level == 4 && chkAmount == false)
                 {
                     isAmountInLevelFour = false;
-                    noOfLevelFourElementStart = i;
+                    if (noOfLevelFourElementStart == -1)
+                        noOfLevelFourElementStart = i;
                     isInLevelFour = true;
                 }
 
@@ -190,12 +191,12 @@ namespace Elravik.Import.Imports
                             {
                                 string value = dr2[col.ColumnName].ToString().Trim();
                                 // Joins the non-empty values of all child rows, bottom row first.
-                                // An empty value clears what was collected so far.
+                                // An empty value is skipped.
                                 if (value != "" && collectValue != "")
                                 {
                                     collectValue = collectValue + "|" + value;
                                 }
-                                else
+                                else if (value != "")
                                 {
                                     collectValue = value;
                                 }
@@ -269,7 +270,8 @@ namespace Elravik.Import.Imports
                     if (chkAmount == false)
                     {
                         isAmountInLevelsHigher = false;
-                        noOfLevelsHigherElementStart = i;
+                        if (noOfLevelsHigherElementStart == -1)
+                            noOfLevelsHigherElementStart = i;
                         isInLevelsHigher = true;
                     }
                 }
@@ -322,7 +324,7 @@ namespace Elravik.Import.Imports
                                 {
                                     collectValue = collectValue + "|" + value;
                                 }
-                                else
+                                else if (value != "")
                                 {
                                     collectValue = value;
                                 }

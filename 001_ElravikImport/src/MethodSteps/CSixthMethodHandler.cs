@@ -34,6 +34,12 @@ namespace Elravik.Import.MethodSteps
             {
                 if (_importResult.CancelImportProcess) return;
 
+                // A row already marked deleted cannot be read; it keeps its index and is skipped.
+                if (dr.RowState == System.Data.DataRowState.Deleted)
+                {
+                    rowIndex++;
+                    continue;
+                }
 
                 foreach (ScriptInfo.ColumnAndMethodsSettings columnsSetting in _importResult.ScriptInfo.ColumnsSettings)
                 {

@@ -45,9 +45,9 @@ namespace Elravik.Import.Methods
             }
 
             // This runs even when the first pattern did not match, with index and length at 0.
-            // Substring(0, 0) is "", so it equals an empty indexValue. With a match, content
-            // shorter than index + length throws here because it is not padded.
-            if (content.Substring(index, length) == indexValue)
+            // Substring(0, 0) is "", so it equals an empty indexValue. Content shorter than
+            // index + length is padded, so it does not match and gets no prefix.
+            if (content.PadRight(index + length, ' ').Substring(index, length) == indexValue)
             {
                 if (correctPatern == true)
                 {

@@ -45,9 +45,9 @@ namespace Elravik.Import.Methods
 
             }
 
-            // Not padded, so this throws when a matched index + length exceeds content's length.
+            // Padded, so content shorter than a matched index + length does not match.
             // With no match, 0 and 0 give "".
-            if (content.Substring(index, length) == indexValue)
+            if (content.PadRight(index + length, ' ').Substring(index, length) == indexValue)
             {
                 if (correctPatern == true)
                 {

@@ -30,8 +30,8 @@ namespace Elravik.Import.Methods
 
             foreach (Match m in ms)
             {
-                columnValue01 = m.Groups[1].Value;
-                columnValue02 = m.Groups[2].Value;
+                columnValue01 = m.Groups[1].Value.Trim();
+                columnValue02 = m.Groups[2].Value.Trim();
                 arithmeticOperation = m.Groups[3].Value;
             }
 

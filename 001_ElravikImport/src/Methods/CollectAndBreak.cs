@@ -43,17 +43,17 @@ namespace Elravik.Import.Methods
 
             foreach (Match m in ms)
             {
-                columnName1 = m.Groups[1].Value;
+                columnName1 = m.Groups[1].Value.Trim();
                 column01Pos01 = Convert.ToInt32(m.Groups[2].Value);
                 column01Pos02 = Convert.ToInt32(m.Groups[3].Value);
 
-                columnName2 = m.Groups[4].Value;
+                columnName2 = m.Groups[4].Value.Trim();
                 column02Pos01 = Convert.ToInt32(m.Groups[5].Value);
                 column02Pos02 = Convert.ToInt32(m.Groups[6].Value);
                 referenceContent = m.Groups[7].Value;
                 oneOrMany = m.Groups[8].Value;
 
-                columnName3 = m.Groups[9].Value;
+                columnName3 = m.Groups[9].Value.Trim();
                 column03Pos01 = Convert.ToInt32(m.Groups[10].Value);
                 column03Pos02 = Convert.ToInt32(m.Groups[11].Value);
                 referenceContentBreak = m.Groups[12].Value;
@@ -115,9 +115,10 @@ namespace Elravik.Import.Methods
 
                         if (firstValue == true)
                         {
-                            // Both branches add a leading space. Values keep building up until a
-                            // break clears them.
-                            valueContent = valueContent + " " + dt.Rows[i][columnName1].ToString().PadRight((column01Pos01 + column01Pos02), ' ').Substring(column01Pos01, column01Pos02);
+                            // The first value of a run starts the text; later values are added
+                            // after a space.
+                            valueContent = dt.Rows[i][columnName1].ToString().PadRight((column01Pos01 + column01Pos02), ' ').Substring(column01Pos01, column01Pos02);
+                            firstValue = false;
                         }
                         else
                         {

@@ -29,7 +29,7 @@ namespace Elravik.Import.Methods
 
             foreach (Match m in ms)
             {
-                columnName01 = m.Groups[1].Value;
+                columnName01 = m.Groups[1].Value.Trim();
                 rowNumber = Convert.ToInt32(m.Groups[2].Value);
             }
 

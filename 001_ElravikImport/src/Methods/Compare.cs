@@ -16,7 +16,7 @@ namespace Elravik.Import.Methods
             bool correctPatern = false;
 
             // The greedy (.+) before '&' takes up to the last '&', so the first column name may
-            // itself contain '&' but the second cannot.
+            // itself contain '&' but the second cannot. Blanks the greedy groups keep are trimmed.
             string pattern = @"^Compare[(]\s*(EQUAL|NOT EQUAL)\s*,\s*(.+)\s*&\s*(.+)\s*,\s*'(.*)'\s*[)]$";
             MatchCollection matches = Regex.Matches(method, pattern, RegexOptions.Singleline);
 
@@ -25,8 +25,8 @@ namespace Elravik.Import.Methods
             foreach (Match match in matches)
             {
                 string condition = match.Groups[1].Value;
-                string firstColumn = match.Groups[2].Value;
-                string secondColumn = match.Groups[3].Value;
+                string firstColumn = match.Groups[2].Value.Trim();
+                string secondColumn = match.Groups[3].Value.Trim();
                 string answer = match.Groups[4].Value;
                 if (match.Success == true)
                 {
@@ -66,8 +66,8 @@ namespace Elravik.Import.Methods
                 foreach (Match match in matches)
                 {
                     string condition = match.Groups[1].Value;
-                    string firstColumn = match.Groups[2].Value;
-                    string secondColumn = match.Groups[3].Value;
+                    string firstColumn = match.Groups[2].Value.Trim();
+                    string secondColumn = match.Groups[3].Value.Trim();
                     string answer = match.Groups[4].Value;
                     if (match.Success == true)
                     {

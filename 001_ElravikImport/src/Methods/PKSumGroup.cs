@@ -40,7 +40,7 @@ namespace Elravik.Import.Methods
             foreach (Match m in ms)
             {
                 Negative = m.Groups[1].Value;
-                groupCol = m.Groups[2].Value;
+                groupCol = m.Groups[2].Value.Trim();
                 textCol = m.Groups[3].Value;
                 amountCol = m.Groups[5].Value;
                 row = m.Groups[4].Value;
@@ -54,7 +54,7 @@ namespace Elravik.Import.Methods
                 foreach (Match m in ms)
                 {
                     Negative = m.Groups[1].Value;
-                    groupCol = m.Groups[2].Value;
+                    groupCol = m.Groups[2].Value.Trim();
                     textCol = m.Groups[3].Value;
                     amountCol = m.Groups[5].Value;
                     row = m.Groups[4].Value;

@@ -56,11 +56,11 @@ namespace Elravik.Import.Methods
                     if (match.Success == true)
                     {
                         correctPatern = true;
-                        // Replacement runs from $1 upward, so $1 also rewrites the first two
-                        // characters of $10 and later groups. With several matches, only the first
+                        // Replacement runs from the highest group down, so $1 cannot rewrite the
+                        // start of $10 and later groups. With several matches, only the first
                         // match's groups fill the template, because later matches find no
                         // placeholders left.
-                        for( int i = 1; i < match.Groups.Count; i++)
+                        for( int i = match.Groups.Count - 1; i >= 1; i--)
                         {
                             strConnect = strConnect.Replace("$" + i.ToString(), match.Groups[i].Value);
                         }

@@ -137,10 +137,9 @@ namespace Elravik.Import.Utility
             }
             catch
             {
-                // Any error while splitting returns the whole line as a single field, so the
-                // caller still gets one value.
-                if (strReturn.Length == 0) Array.Resize(ref strReturn, 1);
-                strReturn[0] = strInput;
+                // Any error while splitting returns the whole line, without the padding space, as a
+                // single field, so the caller still gets one value.
+                strReturn = new string[] { strWrapper != "" ? strInput.Substring(0, strInput.Length - 1) : strInput };
                 return strReturn;
 
             }
