@@ -115,6 +115,24 @@ namespace Elravik.Tests
         }
 
         [Fact]
+        public void TestImportWindowKeepsNoRowsOfAnEarlierRunAfterAFailedOne()
+        {
+            var import = Desktop.NewImport("Sql", "NPG", Script("NPG", SqlTable.Connection));
+            using (var window = new TestImport(import))
+            {
+                window.Show();
+                var send = Desktop.Get<ToolStripButton>(window, "toolStripButtonSendToAPI");
+                Desktop.Call(window, "toolStripButtonImport_Click", null, EventArgs.Empty);
+                Assert.True(send.Enabled);
+
+                import.Script = import.Script.Replace("#ScriptEnd", "");
+                Assert.Single(Desktop.Modal(() => Desktop.Call(window, "toolStripButtonImport_Click", null, EventArgs.Empty)));
+                Assert.False(send.Enabled);
+                Assert.Empty(((DataTable)Desktop.Get<DataGridView>(window, "dataGridViewResult").DataSource).Rows);
+            }
+        }
+
+        [Fact]
         public void TestImportWindowSubstitutesPeriodAndEntity()
         {
             var import = Desktop.NewImport("Sql", "NPG", Script("NPG", SqlTable.Connection, "period = @Period AND entity = @Entity"));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -41,6 +42,19 @@ namespace Elravik.Tests
             Assert.Equal(new[] { "1000|12.5", "2000|7", "3000|1.25" },
                 table.Rows.Cast<DataRow>().Select(r => r["Account"] + "|" + r["Amount"]).OrderBy(s => s));
             Assert.Equal(typeof(decimal), table.Columns["Amount"].DataType);
+
+            // A file that fails does not stop the files after it.
+            File.WriteAllText(Path.Combine(folder, "a.csv"), "1000;x;y\n");
+            import.Script = import.Script.Replace("[2] [Amount]", "[2] [Amount] [Multiply(2)]");
+            List<string> messages = null!;
+            messages = Desktop.Modal(() => table = RunTestImport(import));
+            Assert.Single(messages);
+            Assert.Contains("3000", table.Rows.Cast<DataRow>().Select(r => r["Account"].ToString()));
+
+            // A missing folder is reported, not thrown.
+            import.FileSettings.ImportPath = Path.Combine(folder, "missing");
+            messages = Desktop.Modal(() => table = RunTestImport(import));
+            Assert.StartsWith("Import Error: ", Assert.Single(messages));
         }
     }
 }

@@ -5,9 +5,10 @@ namespace DalteRia {
     /// </summary>
     public class CustomToolStripRenderer : ToolStripProfessionalRenderer {
         protected override void OnRenderSeparator(ToolStripSeparatorRenderEventArgs e) {
+            // Separator graphics are relative to the item, like the button background below.
             using (Pen pen = new Pen(Color.DarkBlue, 2)) {
-                e.Graphics.DrawLine(pen, e.Item.Bounds.Left, e.Item.Bounds.Top + e.Item.Bounds.Height / 2,
-                    e.Item.Bounds.Right, e.Item.Bounds.Top + e.Item.Bounds.Height / 2);
+                e.Graphics.DrawLine(pen, 0, e.Item.Height / 2,
+                    e.Item.Width, e.Item.Height / 2);
             }
         }
 

@@ -30,11 +30,11 @@ internal class ImportSettingsHandler
     }
     public static void EnsureApplicationDataDirectoryExists()
     {
-        // This checks ApplicationDataFolder as given, which is resolved against the current
-        // directory if it is relative, not under CommonApplicationData like the settings file.
-        if (!System.IO.Directory.Exists(AppSettings.ApplicationDataFolder))
+        // The folder under CommonApplicationData that holds the settings file.
+        string folder = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), AppSettings.ApplicationDataFolder);
+        if (!System.IO.Directory.Exists(folder))
         {
-            System.IO.Directory.CreateDirectory(AppSettings.ApplicationDataFolder);
+            System.IO.Directory.CreateDirectory(folder);
         }
     }
 }

@@ -622,13 +622,13 @@ namespace DalteRia
                                 }
                             }
                         }
-                        // Update the script and maybe the name/type from script
-                        selectedImport.Script = editScriptForm.Script ?? string.Empty;
+                        // Update the script and maybe the name/type from script, once it reads
                         try
                         {
                             Elravik.Import.Import iImport = new Elravik.Import.Import();
                             ScriptInfo scriptInfo = new ScriptInfo();
-                            scriptInfo = iImport.GetScriptInfo(selectedImport.Script);
+                            scriptInfo = iImport.GetScriptInfo(editScriptForm.Script ?? string.Empty);
+                            selectedImport.Script = editScriptForm.Script ?? string.Empty;
                             // A new name can move this import to another row when LoadImports
                             // re-sorts.
                             selectedImport.Name = scriptInfo.Name;

@@ -49,7 +49,7 @@ namespace DalteRia {
                 UseShellExecute = true
             };
 
-            Process process = new Process { StartInfo = psi };
+            using Process process = new Process { StartInfo = psi };
             // If the user declines the UAC prompt, Start throws a Win32Exception to the caller.
             process.Start();
         }
@@ -64,7 +64,7 @@ namespace DalteRia {
                 UseShellExecute = true
             };
 
-            Process process = new Process { StartInfo = psi };
+            using Process process = new Process { StartInfo = psi };
             process.Start();
         }
         public static void StartService(string serviceName) {
@@ -78,7 +78,7 @@ namespace DalteRia {
                 UseShellExecute = true
             };
 
-            Process process = new Process { StartInfo = psi };
+            using Process process = new Process { StartInfo = psi };
             process.Start();
         }
         public static void StopService(string serviceName) {
@@ -92,7 +92,7 @@ namespace DalteRia {
                 UseShellExecute = true
             };
 
-            Process process = new Process { StartInfo = psi };
+            using Process process = new Process { StartInfo = psi };
             process.Start();
         }
     }

@@ -94,11 +94,17 @@ namespace DalteRia {
             string archivePath = _importSetting.FileSettings.ArchiveImportPath;
 
             var import = new Elravik.Import.Import();
-            // One ImportResult is shared by every file. Its cancel flag and error state carry over
-            // from file to file.
+            // Each file gets its own ImportResult, so one file's error does not carry over to the
+            // next.
             var importResult = new ImportResult();
 
-            string[] files = Directory.GetFiles(importPath, fileFilter);
+            string[] files;
+            try {
+                files = Directory.GetFiles(importPath, fileFilter);
+            } catch (Exception ex) {
+                MessageBox.Show(ex.Message, "Import Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
 
             if (files.Count() == 0) {
                 MessageBox.Show("No files found in the import path: " + importPath, "", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -110,6 +116,7 @@ namespace DalteRia {
                     wait.Show();
 
                     foreach (var filePath in files) {
+                        importResult = new ImportResult();
                         byte[] fileContent = File.ReadAllBytes(filePath);
                         string fileContentBase64 = Convert.ToBase64String(fileContent);
 
@@ -128,15 +135,18 @@ namespace DalteRia {
                                 Application.DoEvents();
 
                                 // Cancellation is cooperative: the flag asks the engine to stop,
-                                // and the loop exits without awaiting the task. The foreach then
-                                // moves on to the remaining files with the flag still set.
+                                // and the loop goes on until the task has ended.
                                 importResult.CancelImportProcess = true;
-                                break;
+                                continue;
                             }
 
                             wait.UpdateInfo("Processing file: " + Path.GetFileName(filePath) + "\r\n\r\nImported: " + importResult.Processed.ToString());
                             Application.DoEvents();
                         }
+
+                        // A cancelled import starts no further files.
+                        if (wait.CancelRequested)
+                            break;
 
                         //If Import error, show error message, but continue with next file
                         if (importResult.ExceptionType != ImportResult.Exception.None) {
@@ -159,6 +169,8 @@ namespace DalteRia {
             toolStripStatusLabelImportInfo.Text = "Imported transactions: " + _imported.Rows.Count;
         }
         private void ImportSQLAndAPI() {
+            // A fresh table per run, so a failed run leaves no rows of an earlier one to send.
+            _imported = new DataTable();
             var import = new Elravik.Import.Import();
             var importResult = new ImportResult();
 
@@ -192,8 +204,8 @@ namespace DalteRia {
                     var importTask = Task.Run(() => {
                         import.ExecuteImport(importResult, scriptWithValues, "", "", true);
                         // Replaces _imported wholesale, unlike the per-file merge used for file
-                        // imports.
-                        _imported = importResult.Result;
+                        // imports. An import that failed before making a table leaves it empty.
+                        _imported = importResult.Result ?? new DataTable();
                     });
 
                     while (!importTask.IsCompleted) {
@@ -201,12 +213,14 @@ namespace DalteRia {
                             wait.UpdateInfo("Cancelling import...");
                             Application.DoEvents();
 
+                            // The loop goes on until the task has ended, so _imported is not
+                            // read while the worker still writes it.
                             importResult.CancelImportProcess = true;
-                            break;
+                            continue;
                         }
 
                         //Show time in minutes and seconds
-                        string time = "Time: " + stopwatch.Elapsed.Minutes.ToString().PadLeft(2, '0') + ":" + stopwatch.Elapsed.Seconds.ToString().PadLeft(2, '0');
+                        string time = "Time: " + ((int)stopwatch.Elapsed.TotalMinutes).ToString().PadLeft(2, '0') + ":" + stopwatch.Elapsed.Seconds.ToString().PadLeft(2, '0');
 
                         //Show info depending on import type
                         if (_importSetting.ImportType == ImportType.API) {
@@ -247,8 +261,8 @@ namespace DalteRia {
 
             dataGridViewResult.DataSource = _imported;
 
-            // Uses only the minutes component, so a run of 1h05m03s shows as 05:03.
-            string importDuration = " | Time: " + stopwatch.Elapsed.Minutes.ToString().PadLeft(2, '0') + ":" + stopwatch.Elapsed.Seconds.ToString().PadLeft(2, '0');
+            // Whole minutes, so a run of 1h05m03s shows as 65:03.
+            string importDuration = " | Time: " + ((int)stopwatch.Elapsed.TotalMinutes).ToString().PadLeft(2, '0') + ":" + stopwatch.Elapsed.Seconds.ToString().PadLeft(2, '0');
             toolStripStatusLabelImportInfo.Text = "Imported transactions: " + _imported.Rows.Count.ToString() + importDuration;
         }
         /// <summary>
