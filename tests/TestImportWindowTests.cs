@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
@@ -46,8 +45,7 @@ namespace Elravik.Tests
             // A file that fails does not stop the files after it.
             File.WriteAllText(Path.Combine(folder, "a.csv"), "1000;x;y\n");
             import.Script = import.Script.Replace("[2] [Amount]", "[2] [Amount] [Multiply(2)]");
-            List<string> messages = null!;
-            messages = Desktop.Modal(() => table = RunTestImport(import));
+            var messages = Desktop.Modal(() => table = RunTestImport(import));
             Assert.Single(messages);
             Assert.Contains("3000", table.Rows.Cast<DataRow>().Select(r => r["Account"].ToString()));
 
