@@ -146,17 +146,20 @@ namespace Elravik.Import.Imports
 
                 // Two second-level nodes in a row with the same name, while both levels are open,
                 // flush the collected values into a new row, so consecutive siblings do not
-                // overwrite each other's values.
-                if (xr.NodeType == System.Xml.XmlNodeType.Element && prevElementName == xr.Name && xr.Name == secondLevelString && isFirstLevelOpen && isSecondLevelOpen)
+                // overwrite each other's values. The first-level end tag flushes a second-level
+                // element still open, one that is self-closing or whose end tag a lookup read past.
+                if (((xr.NodeType == System.Xml.XmlNodeType.Element && prevElementName == xr.Name && xr.Name == secondLevelString)
+                    || (xr.NodeType == System.Xml.XmlNodeType.EndElement && xr.Name == firstLevelString)) && isFirstLevelOpen && isSecondLevelOpen)
                 {
                     // Zaltaci tag for prvni zanoreni
                     dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                     foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                     {
                         dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
-                        dataTable.Rows[dataTable.Rows.Count - 1]["FirstLevelIndex"] = firstLevelElementIndex;
                         row["Value"] = "";
                     }
+                    // The next sibling's start tag opens the level again below.
+                    isSecondLevelOpen = false;
                 }
 
                 // Nodes without a name, such as text and whitespace, do not replace the previous
@@ -175,20 +178,6 @@ namespace Elravik.Import.Imports
                 if (xr.NodeType == System.Xml.XmlNodeType.EndElement && xr.Name == firstLevelString)
                 {
                     isFirstLevelOpen = false;
-
-                    // A second-level element still open here is self-closing or had its end tag
-                    // read past by a lookup; its row is added now, before the first-level values
-                    // are copied.
-                    if (isSecondLevelOpen)
-                    {
-                        dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
-                        foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
-                        {
-                            dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString();
-                            row["Value"] = "";
-                        }
-                        isSecondLevelOpen = false;
-                    }
 
                     // Zaltaci tag for prvni zanoreni
 
@@ -227,7 +216,6 @@ namespace Elravik.Import.Imports
                     foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                     {
                         dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
-                        dataTable.Rows[dataTable.Rows.Count - 1]["FirstLevelIndex"] = firstLevelElementIndex;
                         row["Value"] = "";
                     }
                     isSecondLevelOpen = false;

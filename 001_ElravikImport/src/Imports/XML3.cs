@@ -165,7 +165,6 @@ namespace Elravik.Import.Imports
                         foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                         {
                             dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
-                            dataTable.Rows[dataTable.Rows.Count - 1]["FirstLevelIndex"] = firstLevelElementIndex;
                             row["Value"] = "";
                         }
                         foreach (System.Data.DataRow row in dataTable.Rows)
@@ -218,7 +217,6 @@ namespace Elravik.Import.Imports
                         foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                         {
                             dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
-                            dataTable.Rows[dataTable.Rows.Count - 1]["FirstLevelIndex"] = firstLevelElementIndex;
                             row["Value"] = "";
                         }
                     }

@@ -110,7 +110,6 @@ namespace Elravik.Import.Methods
                         else
                         {
                             valueContent = valueContent + " " + dt.Rows[i][columnName1].ToString().PadRight((column01Pos01 + column01Pos02), ' ').Substring(column01Pos01, column01Pos02);
-                            firstValue = false;
                         }
                     }
 
