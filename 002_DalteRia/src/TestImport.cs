@@ -94,9 +94,6 @@ namespace DalteRia {
             string archivePath = _importSetting.FileSettings.ArchiveImportPath;
 
             var import = new Elravik.Import.Import();
-            // Each file gets its own ImportResult, so one file's error does not carry over to the
-            // next.
-            var importResult = new ImportResult();
 
             string[] files;
             try {
@@ -116,7 +113,9 @@ namespace DalteRia {
                     wait.Show();
 
                     foreach (var filePath in files) {
-                        importResult = new ImportResult();
+                        // Each file gets its own ImportResult, so one file's error does not carry
+                        // over to the next.
+                        var importResult = new ImportResult();
                         byte[] fileContent = File.ReadAllBytes(filePath);
                         string fileContentBase64 = Convert.ToBase64String(fileContent);
 
