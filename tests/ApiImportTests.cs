@@ -90,8 +90,8 @@ namespace Elravik.Tests
         public void LundaTechTokenThenTransactionsAndBalances()
         {
             var import = new Import.Import();
-            Assert.Throws<Exception>(() => import.GetLundaTechUAuth2AccessToken(_server.BaseAddress + "/connect/token", "elravik", "wrong"));
-            import.SetLundaTechAccess(import.GetLundaTechUAuth2AccessToken(_server.BaseAddress + "/connect/token", "elravik", "lunda-secret"));
+            Assert.Throws<Exception>(() => import.GetLundaTechOAuth2AccessToken(_server.BaseAddress + "/connect/token", "elravik", "wrong"));
+            import.SetLundaTechAccess(import.GetLundaTechOAuth2AccessToken(_server.BaseAddress + "/connect/token", "elravik", "lunda-secret"));
 
             var transactions = RunApi(Head + "Type: LTTransactions\nEntities: E1\nAccounts: 1000,2000\nPeriods: 202611\nColumns: entityQualifier,accountQualifier,amount\n[1] [Entity]\n[2] [Account]\n[3] [Amount]\n");
             Assert.Equal(new[] { "E1|1000|12.5", "E1|2000|-12.5" }, Rows(transactions));

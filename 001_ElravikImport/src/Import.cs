@@ -127,7 +127,7 @@ namespace Elravik.Import
         /// Blocks the calling thread until the token request ends; a fault surfaces as an
         /// AggregateException, so e.Message is the wrapper's text.
         /// </summary>
-        public string GetLundaTechUAuth2AccessToken(string accessTokenURL, string clientId, string clientSecret)
+        public string GetLundaTechOAuth2AccessToken(string accessTokenURL, string clientId, string clientSecret)
         {
             string scope = "odata";
             string accessToken = "";
@@ -135,7 +135,7 @@ namespace Elravik.Import
             {
                 Task task = Task.Run(async () =>
                 {
-                    accessToken = await UAuth2Handler.GetAccessToken(accessTokenURL, clientId, clientSecret, scope);
+                    accessToken = await OAuth2Handler.GetAccessToken(accessTokenURL, clientId, clientSecret, scope);
                 });
                 task.Wait();
             }

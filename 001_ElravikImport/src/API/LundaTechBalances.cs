@@ -52,7 +52,7 @@ namespace Elravik.Import.API
             // ms while waiting.
             Task requestTask = Task.Run(async () =>
             {
-                response = await UAuth2Handler.GetAPIResponse(requestURI, accessToken);
+                response = await OAuth2Handler.GetAPIResponse(requestURI, accessToken);
             });
 
             while (!requestTask.IsCompleted)

@@ -71,7 +71,7 @@ namespace Elravik.Import.API
 
             Task requestTask = Task.Run(async () => 
             {
-                response = await UAuth2Handler.GetAPIResponse(requestURI, accessToken);
+                response = await OAuth2Handler.GetAPIResponse(requestURI, accessToken);
             });
 
             while (!requestTask.IsCompleted)
@@ -124,7 +124,7 @@ namespace Elravik.Import.API
 
                 Task requestTask = Task.Run(async () =>
                 {
-                    response = await UAuth2Handler.GetAPIResponse(requestURI, accessToken);
+                    response = await OAuth2Handler.GetAPIResponse(requestURI, accessToken);
                 });
 
                 while (!requestTask.IsCompleted)

@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Elravik.Import.API
 {
-    class UAuth2Handler
+    class OAuth2Handler
     {
         /// <summary>
         /// Requests a token with the OAuth2 client-credentials grant and returns its access_token
