@@ -106,11 +106,11 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "GetFileName(";
+                const string methodText = "GetFileName(";
                 // PadRight brings short method strings up to the prefix length so that Substring
                 // cannot throw. For example, "If(" padded to 12 characters becomes "If(" followed
                 // by nine spaces, which does not equal "GetFileName(".
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     // Diagnostics are logged only while processing the first row, so each
                     // column/method pair is recorded once instead of once per row.
@@ -135,8 +135,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "ExcludeRow(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "ExcludeRow(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -154,8 +154,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "Replace(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "Replace(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -174,8 +174,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "Today(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "Today(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -193,8 +193,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "AddRight(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "AddRight(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -211,8 +211,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "AddLeft(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "AddLeft(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -229,8 +229,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "Trim(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "Trim(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -247,8 +247,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "TrimStart(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "TrimStart(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -265,8 +265,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "TrimEnd(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "TrimEnd(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -283,8 +283,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "PadLeft(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "PadLeft(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -301,8 +301,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "PadRight(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "PadRight(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -319,8 +319,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "ToUpper(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "ToUpper(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -337,8 +337,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "ToLower(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "ToLower(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -355,8 +355,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "Substring(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "Substring(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -373,8 +373,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "Merge(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "Merge(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -391,8 +391,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "Compare(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "Compare(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -413,8 +413,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "IfITFC(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "IfITFC(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -431,8 +431,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "If(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "If(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
@@ -449,8 +449,8 @@ namespace Elravik.Import.MethodSteps
         {
             try
             {
-                const string k = "RegEx(";
-                if (method.PadRight(k.Length, ' ').Substring(0, k.Length) == k)
+                const string methodText = "RegEx(";
+                if (method.PadRight(methodText.Length, ' ').Substring(0, methodText.Length) == methodText)
                 {
                     if (rowIndex == 0)
                         _importResult.MethodsDiagnostics.Add(new MethodsDiagnostics { ColumnName = columnName, Method = method });
