@@ -70,7 +70,7 @@ namespace Elravik.Import
             var apiKey = importResult.ScriptInfo.VHFAPI.APIKey;
             List<LedgerTrans> ledgerTransactions = new List<LedgerTrans>();
 
-            string requestURI = CreateRequestURIByPeriod(importResult, (int)period);
+            string requestURI = CreateRequestURIByPeriod(importResult, period);
             // The request runs on the thread pool while this thread polls, so a cancel flag set
             // elsewhere is seen within about 10 ms instead of only after the HTTP call returns.
             var requestTask = Task.Run(async () =>
@@ -95,9 +95,6 @@ namespace Elravik.Import
             if(ledgerTransactions.Count > 0)
             {
                 importResult.APIProcessingInfo.ProcessedTransactions += ledgerTransactions.Count;
-                // The table from SetupDataTable is replaced on the next line, which builds its
-                // own.
-                dt = SetupDataTable();
                 dt = ConvertLedgerTransactionsToDataTable(ledgerTransactions);
                 dt = RemoveUnnecessaryColumns(dt, importResult);
                 dt = RenameColumns(dt, importResult);
@@ -130,8 +127,7 @@ namespace Elravik.Import
             {
                 List<LedgerTrans> ledgerTransactions = new List<LedgerTrans>();
 
-                string requestURI = "";
-                requestURI = CreateRequestURIByDate(importResult, requestStartDate, requestStopDate);
+                string requestURI = CreateRequestURIByDate(importResult, requestStartDate, requestStopDate);
                 
                 importResult.APIProcessingInfo.RequestDateFrom = requestStartDate;
                 importResult.APIProcessingInfo.RequestDateTo = requestStopDate;
@@ -154,8 +150,7 @@ namespace Elravik.Import
                 if (ledgerTransactions.Count > 0)
                 {
                     importResult.APIProcessingInfo.ProcessedTransactions += ledgerTransactions.Count;
-                    DataTable dt = SetupDataTable();
-                    dt = ConvertLedgerTransactionsToDataTable(ledgerTransactions);
+                    DataTable dt = ConvertLedgerTransactionsToDataTable(ledgerTransactions);
                     dt = RemoveUnnecessaryColumns(dt, importResult);
                     dt = RenameColumns(dt, importResult);
                     // The first non-empty batch becomes the merged table, and later ones are

@@ -70,8 +70,7 @@ namespace Elravik.Import.API
             // Rethrows any exception from the request once it has finished.
             requestTask.GetAwaiter().GetResult();
 
-            DataTable dt =  new DataTable();
-            dt = API.JsonUtility.FlattenJsonToDataTable(response);
+            DataTable dt = API.JsonUtility.FlattenJsonToDataTable(response);
             dt = API.LundaTechCommon.RenameColumns(dt, importResult);
             importResult.Result = dt;
             importResult.APIProcessingInfo.RequestDone = true;

@@ -86,8 +86,7 @@ namespace Elravik.Import.API
             }
             requestTask.GetAwaiter().GetResult();
 
-            DataTable dt = new DataTable();
-            dt = API.JsonUtility.FlattenJsonToDataTable(response);
+            DataTable dt = API.JsonUtility.FlattenJsonToDataTable(response);
             dt = API.LundaTechCommon.RenameColumns(dt, importResult);
             importResult.Result = dt;
             importResult.APIProcessingInfo.RequestDone = true;
@@ -107,8 +106,7 @@ namespace Elravik.Import.API
             DataTable dt = new DataTable();
             int i = 0;
 
-            DateTime sdfa = (DateTime)dateFrom;
-            DateTime fromDate = sdfa;
+            DateTime fromDate = (DateTime)dateFrom;
             DateTime toDate = fromDate.AddDays(interval - 1);
 
             // A range shorter than one window is clipped to a single request.
@@ -117,8 +115,7 @@ namespace Elravik.Import.API
 
             while (true)
             {
-                string requestURI = "";
-               requestURI = CreateRequestURIByDate(entityIds, accounts, fromDate, toDate, columns);
+                string requestURI = CreateRequestURIByDate(entityIds, accounts, fromDate, toDate, columns);
                importResult.APIProcessingInfo.RequestDateFrom = fromDate;
                importResult.APIProcessingInfo.RequestDateTo = toDate;
 

@@ -43,14 +43,11 @@ namespace Elravik.Import.API
 
             // Groups are always emitted after all top-level fields and in this fixed order,
             // whatever the input order. For example, ["Amount","Year","DimValue1","Account"] gives
-            // "year,amounts(amount),accountingInformation(column1,account)"? No. Accounting
-            // information comes before amounts, so it gives
             // "year,accountingInformation(column1,account),amounts(amount)". Within a group,
             // fields keep their first-seen order.
             if (accountingInformationColumns.Count > 0)
             {
-                var selection = "";
-                selection = "accountingInformation(";
+                var selection = "accountingInformation(";
                 foreach (var ac in accountingInformationColumns)
                 {
                     selection = selection + $@"{ac},";
@@ -64,8 +61,7 @@ namespace Elravik.Import.API
 
             if (categoriesColumns.Count > 0)
             {
-                var selection = "";
-                selection = "categories(";
+                var selection = "categories(";
                 foreach (var ac in categoriesColumns)
                 {
                     selection = selection + $@"{ac},";
@@ -76,8 +72,7 @@ namespace Elravik.Import.API
             
             if (amountsColumns.Count > 0)
             {
-                var selection = "";
-                selection = "amounts(";
+                var selection = "amounts(";
                 foreach (var ac in amountsColumns)
                 {
                     selection = selection + $@"{ac},";
@@ -88,8 +83,7 @@ namespace Elravik.Import.API
             
             if (invoiceColumns.Count > 0)
             {
-                var selection = "";
-                selection = "invoice(";
+                var selection = "invoice(";
                 foreach (var ac in invoiceColumns)
                 {
                     selection = selection + $@"{ac},";
@@ -100,8 +94,7 @@ namespace Elravik.Import.API
             
             if (additionalInformationColumns.Count > 0)
             {
-                var selection = "";
-                selection = "additionalInformation(";
+                var selection = "additionalInformation(";
                 foreach (var ac in additionalInformationColumns)
                 {
                     selection = selection + $@"{ac},";
@@ -112,8 +105,7 @@ namespace Elravik.Import.API
             
             if (lastUpdatedColumns.Count > 0)
             {
-                var selection = "";
-                selection = "lastUpdated(";
+                var selection = "lastUpdated(";
                 foreach (var ac in lastUpdatedColumns)
                 {
                     selection = selection + $@"{ac},";
