@@ -396,8 +396,7 @@ namespace Elravik.Import
             _search = "Period:";
             if ((line.PadRight(_search.Length, ' ').Substring(0, _search.Length) == _search))
             {
-                string period = "";
-                period = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
+                string period = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
 
                 // Any value with "@" is treated as a placeholder and left unset, with no
                 // validation.
@@ -424,8 +423,7 @@ namespace Elravik.Import
             _search = "DateFrom:";
             if ((line.PadRight(_search.Length, ' ').Substring(0, _search.Length) == _search))
             {
-                string dateFrom = "";
-                dateFrom = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
+                string dateFrom = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
 
                 if (dateFrom.Contains("@"))
                     return;
@@ -445,8 +443,7 @@ namespace Elravik.Import
             _search = "DateTo:";
             if ((line.PadRight(_search.Length, ' ').Substring(0, _search.Length) == _search))
             {
-                string dateTo = "";
-                dateTo = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
+                string dateTo = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
 
                 if (dateTo.Contains("@"))
                     return;
@@ -519,8 +516,7 @@ namespace Elravik.Import
             _search = "DateFrom:";
             if ((line.PadRight(_search.Length, ' ').Substring(0, _search.Length) == _search))
             {
-                string dateFrom = "";
-                dateFrom = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
+                string dateFrom = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
 
                 if (dateFrom.Contains("@"))
                     return;
@@ -538,8 +534,7 @@ namespace Elravik.Import
             _search = "DateTo:";
             if ((line.PadRight(_search.Length, ' ').Substring(0, _search.Length) == _search))
             {
-                string dateTo = "";
-                dateTo = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
+                string dateTo = line.Substring(_search.Length, line.Length - _search.Length).Replace(" ", "").Replace("\"", "").Replace("'", "");
 
                 if (dateTo.Contains("@"))
                     return;

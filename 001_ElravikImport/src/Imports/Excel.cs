@@ -17,11 +17,10 @@ namespace Elravik.Import.Imports
             int excelSheetNr = 0;
             try
             {
-                // ExcelSheetNr is one-based. A value that is zero, negative or not numeric fails
-                // with the same message.
-                if (Convert.ToInt32(importResult.ScriptInfo.ExcelSheetNr) > 0)
+                // ExcelSheetNr is one-based, so zero or a negative value fails.
+                if (importResult.ScriptInfo.ExcelSheetNr > 0)
                 {
-                    excelSheetNr = Convert.ToInt32(importResult.ScriptInfo.ExcelSheetNr) - 1;
+                    excelSheetNr = importResult.ScriptInfo.ExcelSheetNr - 1;
                 }
                 else
                 {
@@ -87,7 +86,6 @@ namespace Elravik.Import.Imports
             }
 
             List<int> cols = new List<int>();
-            i = 0;
             foreach (ScriptInfo.ColumnAndMethodsSettings columnAndMethodsSettings in importResult.ScriptInfo.ColumnsSettings)
                 cols.Add(columnAndMethodsSettings.ColumnNumber - 1);
 

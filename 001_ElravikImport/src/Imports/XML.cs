@@ -298,8 +298,6 @@ namespace Elravik.Import.Imports
                         if (strLine.Substring(i, 1) != " " && strLine.Substring(i, 1) != "\t")
                             break;
                         strLine = strLine.Substring(1, strLine.Length - 1);
-                        i--;
-                        i++;
                     }
 
                     // Trim final blank chars

@@ -355,17 +355,17 @@ namespace Elravik.Import.Imports
                                 }
                                 else if (level == "2")
                                 {
-                                    string columnName = columnsSettings.Rows[i][1].ToString(); ;
+                                    string columnName = columnsSettings.Rows[i][1].ToString();
                                     secondLevelsCatch.Add(new LevelCatch { ElementAdress = elementAdress, Attribute = attribute, ColumnName = columnName });
                                 }
                                 else if (level == "3")
                                 {
-                                    string columnName = columnsSettings.Rows[i][1].ToString(); ;
+                                    string columnName = columnsSettings.Rows[i][1].ToString();
                                     thirdLevelsCatch.Add(new LevelCatch { ElementAdress = elementAdress, Attribute = attribute, ColumnName = columnName });
                                 }
                                 else if (level == "4")
                                 {
-                                    string columnName = columnsSettings.Rows[i][1].ToString(); ;
+                                    string columnName = columnsSettings.Rows[i][1].ToString();
                                     forthLevelsCatch.Add(new LevelCatch { ElementAdress = elementAdress, Attribute = attribute, ColumnName = columnName });
                                 }
                             }

@@ -6,12 +6,8 @@ namespace Elravik.Import.Methods
     {
         public static string Execute(string content)
         {
-            string contResult = "";
-
             // Uses the current culture's casing rules.
-            contResult = content.ToLower();
-
-            return contResult;
+            return content.ToLower();
         }
     }
 }

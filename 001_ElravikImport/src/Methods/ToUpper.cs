@@ -7,12 +7,8 @@ namespace Elravik.Import.Methods
 
         public static string Execute(string content)
         {
-            string contResult = "";
-
             // Uses the current culture's casing rules.
-            contResult = content.ToUpper();
-
-            return contResult;
+            return content.ToUpper();
         }
 
     }
