@@ -33,10 +33,10 @@ namespace Elravik.Import.API
                 string tempPeriod = importResult.ScriptInfo.VHFAPI.Period.ToString();
                 DateTime dt = new DateTime(Convert.ToInt32(tempPeriod.Substring(0, 4)), Convert.ToInt32(tempPeriod.Substring(4, 2)), 1);
                 dt = dt.AddMonths(1);
-                DateTime myDateResult = dt.AddDays(-1);
+                DateTime lastDayOfPeriod = dt.AddDays(-1);
                     
-                importResult.APIProcessingInfo.RequestDateFrom = myDateResult;
-                importResult.APIProcessingInfo.RequestDateTo = myDateResult;
+                importResult.APIProcessingInfo.RequestDateFrom = lastDayOfPeriod;
+                importResult.APIProcessingInfo.RequestDateTo = lastDayOfPeriod;
             }
             catch { throw new Exception("Period must be in the form yyyyMM!"); }
             DataTable dt2 = new DataTable();

@@ -126,14 +126,14 @@ namespace Elravik.Import.Imports
             int secondtLevelElementIndex = 0;
             bool isFirstLevelOpen = false;
             bool isSecondLevelOpen = false;
-            // This flag really means "not yet found": it starts true when a URI is required and is
-            // cleared by the first node in that namespace.
-            bool urlSpaceUriFound = false;
+            // Starts true when a URI is required and is cleared by the first node in that
+            // namespace.
+            bool nameSpaceUriMissing = false;
             string prevElementName = "";
 
             if (checkNameSpaceUriString != "")
             {
-                urlSpaceUriFound = true;
+                nameSpaceUriMissing = true;
             }
 
             // Hlavní cyklus zpracování
@@ -141,7 +141,7 @@ namespace Elravik.Import.Imports
             {
                 if (xr.NamespaceURI == checkNameSpaceUriString)
                 {
-                    urlSpaceUriFound = false;
+                    nameSpaceUriMissing = false;
                 }
 
                 // Two second-level nodes in a row with the same name, while both levels are open,
@@ -155,7 +155,7 @@ namespace Elravik.Import.Imports
                     dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                     foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                     {
-                        dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
+                        dataTable.Rows[dataTable.Rows.Count - 1][row["ColumnName"].ToString()] = row["Value"].ToString();
                         row["Value"] = "";
                     }
                     // The next sibling's start tag opens the level again below.
@@ -190,7 +190,7 @@ namespace Elravik.Import.Imports
                         {
                             foreach (System.Data.DataRow rowDataTableFirstLevel in dataTableFirstLevel.Rows)
                             {
-                                row["" + rowDataTableFirstLevel["ColumnName"].ToString()] = rowDataTableFirstLevel["Value"].ToString();
+                                row[rowDataTableFirstLevel["ColumnName"].ToString()] = rowDataTableFirstLevel["Value"].ToString();
                             }
                         }
                     }
@@ -215,7 +215,7 @@ namespace Elravik.Import.Imports
                     dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                     foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                     {
-                        dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
+                        dataTable.Rows[dataTable.Rows.Count - 1][row["ColumnName"].ToString()] = row["Value"].ToString();
                         row["Value"] = "";
                     }
                     isSecondLevelOpen = false;
@@ -259,9 +259,9 @@ namespace Elravik.Import.Imports
 
             // Reached only after the whole document has been read, so a missing namespace is
             // reported only after all rows are built.
-            if (checkNameSpaceUriString != "" && urlSpaceUriFound)
+            if (checkNameSpaceUriString != "" && nameSpaceUriMissing)
             {
-                throw new Exception("Couldnt find NameSpaceUri: " + checkNameSpaceUriString); ;
+                throw new Exception("Couldnt find NameSpaceUri: " + checkNameSpaceUriString);
             }
 
             importResult.Result = dataTable;

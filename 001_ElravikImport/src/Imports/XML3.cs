@@ -116,10 +116,10 @@ namespace Elravik.Import.Imports
 
             int firstLevelElementIndex = 0;
             int secondLevelElementIndex = 0;
-            bool urlSpaceUriFound = false;
+            bool nameSpaceUriMissing = false;
             if (checkNameSpaceUriString != "")
             {
-                urlSpaceUriFound = true;
+                nameSpaceUriMissing = true;
             }
             // The stack of element names from the root to the current node, compared from the end
             // by CheckElementAddressAndGetValueXML3.
@@ -150,7 +150,7 @@ namespace Elravik.Import.Imports
 
                 if (xr.NamespaceURI == checkNameSpaceUriString)
                 {
-                    urlSpaceUriFound = false;
+                    nameSpaceUriMissing = false;
                 }
 
                 // A new first-level element or the root's end tag flushes the last pending
@@ -164,7 +164,7 @@ namespace Elravik.Import.Imports
                         dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                         foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                         {
-                            dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
+                            dataTable.Rows[dataTable.Rows.Count - 1][row["ColumnName"].ToString()] = row["Value"].ToString();
                             row["Value"] = "";
                         }
                         foreach (System.Data.DataRow row in dataTable.Rows)
@@ -173,7 +173,7 @@ namespace Elravik.Import.Imports
                             {
                                 foreach (System.Data.DataRow rowDataTableFirstLevel in dataTableFirstLevel.Rows)
                                 {
-                                    row["" + rowDataTableFirstLevel["ColumnName"].ToString()] = rowDataTableFirstLevel["Value"].ToString();
+                                    row[rowDataTableFirstLevel["ColumnName"].ToString()] = rowDataTableFirstLevel["Value"].ToString();
                                 }
                             }
                         }
@@ -216,7 +216,7 @@ namespace Elravik.Import.Imports
                         dataTable.Rows.Add()["FirstLevelIndex"] = firstLevelElementIndex;
                         foreach (System.Data.DataRow row in dataTableSecondLevel.Rows)
                         {
-                            dataTable.Rows[dataTable.Rows.Count - 1]["" + row["ColumnName"].ToString()] = row["Value"].ToString(); ;
+                            dataTable.Rows[dataTable.Rows.Count - 1][row["ColumnName"].ToString()] = row["Value"].ToString();
                             row["Value"] = "";
                         }
                     }
@@ -256,9 +256,9 @@ namespace Elravik.Import.Imports
             xr.Close();
 
 
-            if (checkNameSpaceUriString != "" && urlSpaceUriFound)
+            if (checkNameSpaceUriString != "" && nameSpaceUriMissing)
             {
-                throw new Exception("Couldnt find NameSpaceUri: " + checkNameSpaceUriString); ;
+                throw new Exception("Couldnt find NameSpaceUri: " + checkNameSpaceUriString);
             }
 
             importResult.Result = dataTable;

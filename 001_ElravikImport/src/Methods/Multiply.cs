@@ -17,7 +17,7 @@ namespace Elravik.Import.Methods
 
         public static void Execute(DataRow dr, string method, string content, string columnName)
         {
-            decimal coun1 = new decimal();
+            decimal factor = new decimal();
 
             #region Multiply(-1)
 
@@ -29,13 +29,13 @@ namespace Elravik.Import.Methods
             foreach (Match m in ms)
             {
                 // With no match the factor stays 0, so the result is 0.
-                coun1 = Convert.ToDecimal(m.Groups[1].Value.Trim());
+                factor = Convert.ToDecimal(m.Groups[1].Value.Trim());
             }
 
             #endregion
 
             decimal value01 = Convert.ToDecimal(content);
-            decimal result = value01 * coun1;
+            decimal result = value01 * factor;
             dr[columnName] = result.ToString();
         }
     }

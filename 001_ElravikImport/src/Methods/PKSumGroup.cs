@@ -25,8 +25,8 @@ namespace Elravik.Import.Methods
             string Negative = "";
             string groupCol = "";
             string textCol = "";
-            string amountCol = "";
-            string row = "";
+            string descriptionAccount = "";
+            string linesPosition = "";
 
             // Arguments: negate True/False, group column, text, T or L for the date, account,
             // only-sum True/False and an entity prefix. Pattern 2 is the same without the last
@@ -42,8 +42,8 @@ namespace Elravik.Import.Methods
                 Negative = m.Groups[1].Value;
                 groupCol = m.Groups[2].Value.Trim();
                 textCol = m.Groups[3].Value;
-                amountCol = m.Groups[5].Value;
-                row = m.Groups[4].Value;
+                descriptionAccount = m.Groups[5].Value;
+                linesPosition = m.Groups[4].Value;
                 addOnlySum = System.Convert.ToBoolean(m.Groups[6].Value);
                 entity = m.Groups[7].Value;
             }
@@ -56,8 +56,8 @@ namespace Elravik.Import.Methods
                     Negative = m.Groups[1].Value;
                     groupCol = m.Groups[2].Value.Trim();
                     textCol = m.Groups[3].Value;
-                    amountCol = m.Groups[5].Value;
-                    row = m.Groups[4].Value;
+                    descriptionAccount = m.Groups[5].Value;
+                    linesPosition = m.Groups[4].Value;
                 }
             }
 
@@ -90,7 +90,7 @@ namespace Elravik.Import.Methods
                             sumValue = -1 * sumValue;
 
                         DataRow dr = dt.NewRow();
-                        if (row == "L")
+                        if (linesPosition == "L")
                         {
                             dr["Date1"] = dt.Rows[rowIndex - 1]["Date1"].ToString();
                             if (dt.Columns.Contains("Date2"))
@@ -107,9 +107,9 @@ namespace Elravik.Import.Methods
                             }
                         }
 
-                        if (amountCol.Trim() != "")
+                        if (descriptionAccount.Trim() != "")
                         {
-                            dr["Account"] = entity + amountCol.Trim();
+                            dr["Account"] = entity + descriptionAccount.Trim();
                         }
                         else
                         {
@@ -153,7 +153,7 @@ namespace Elravik.Import.Methods
                     sumValue = -1 * sumValue;
 
                 DataRow dr = dt.NewRow();
-                if (row == "L")
+                if (linesPosition == "L")
                 {
                     dr["Date1"] = dt.Rows[rowIndex - 1]["Date1"].ToString();
                     if (dt.Columns.Contains("Date2"))
@@ -169,9 +169,9 @@ namespace Elravik.Import.Methods
                         dr["Date2"] = System.DateTime.Today.ToShortDateString();
                     }
                 }
-                if (amountCol.Trim() != "")
+                if (descriptionAccount.Trim() != "")
                 {
-                    dr["Account"] = entity + amountCol.Trim();
+                    dr["Account"] = entity + descriptionAccount.Trim();
                 }
                 else
                 {
