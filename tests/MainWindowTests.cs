@@ -22,13 +22,14 @@ namespace Elravik.Tests
             missing.FileSettings.ImportPath = Path.Combine(folder, "nothing");
             var disabled = Desktop.NewImport("A disabled", "NPG");
             disabled.Settings.Enable = false;
-            Desktop.Prepare(new List<ImportSettings.Import> { ok, missing, disabled });
+            var unknown = Desktop.NewImport("D unknown type", "LTBalances");
+            Desktop.Prepare(new List<ImportSettings.Import> { ok, missing, disabled, unknown });
 
             using (var main = new Main())
             {
                 var items = Desktop.Get<ListView>(main, "listViewImports").Items.Cast<ListViewItem>().ToList();
-                Assert.Equal(new[] { "A disabled", "B ok", "C missing folder" }, items.Select(i => i.Text));
-                Assert.Equal(new[] { 1, -1, 0 }, items.Select(i => i.ImageIndex));
+                Assert.Equal(new[] { "A disabled", "B ok", "C missing folder", "D unknown type" }, items.Select(i => i.Text));
+                Assert.Equal(new[] { 1, -1, 0, 1 }, items.Select(i => i.ImageIndex));
                 Assert.Equal("Start Service", Desktop.Get<ToolStripButton>(main, "toolStripButtonStartStopService").Text);
             }
         }

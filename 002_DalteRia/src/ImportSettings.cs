@@ -428,8 +428,6 @@ public class ImportSettings
         SQL,
         File,
         API,
-        // The main window's name for the SQL sources, whose imports keep Settings like API ones.
-        AlliedApplications = SQL,
         Unknown
     }
 }

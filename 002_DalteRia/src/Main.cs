@@ -185,8 +185,8 @@ namespace DalteRia
         /// </summary>
         private bool IsImportEnabled(Import import)
         {
-            // Allied and API imports keep Enable in Settings, file imports in FileSettings.
-            if (import.ImportType == ImportType.AlliedApplications || import.ImportType == ImportType.API)
+            // SQL and API imports keep Enable in Settings, file imports in FileSettings.
+            if (import.ImportType == ImportType.SQL || import.ImportType == ImportType.API)
             {
                 return import.Settings.Enable;
             }
@@ -321,7 +321,7 @@ namespace DalteRia
                 // Valid only because rows are in the same order as _imports.
                 var import = _imports[listViewImports.SelectedItems[0].Index];
 
-                if (import.ImportType == ImportType.AlliedApplications || import.ImportType == ImportType.API)
+                if (import.ImportType == ImportType.SQL || import.ImportType == ImportType.API)
                 {
                     propertyGridSettings.SelectedObject = import.Settings;
 
