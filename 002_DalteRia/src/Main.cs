@@ -451,11 +451,11 @@ namespace DalteRia
             if (Clipboard.ContainsText())
             {
                 string clipboardText = Clipboard.GetText();
-                Elravik.Import.Import _iImport = new Elravik.Import.Import();
-                Elravik.Import.ScriptInfo scriptInfo = new ScriptInfo();
+                Elravik.Import.Import iImport = new Elravik.Import.Import();
+                Elravik.Import.ScriptInfo scriptInfo;
                 try
                 {
-                    scriptInfo = _iImport.GetScriptInfo(clipboardText);
+                    scriptInfo = iImport.GetScriptInfo(clipboardText);
 
                 }
                 catch (Exception ex)
@@ -505,13 +505,13 @@ namespace DalteRia
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
                     // The whole file is read as text and parsed the same way as clipboard text.
-                    string clipboardText = System.IO.File.ReadAllText(openFileDialog.FileName);
+                    string scriptText = System.IO.File.ReadAllText(openFileDialog.FileName);
 
-                    Elravik.Import.Import _iImport = new Elravik.Import.Import();
-                    Elravik.Import.ScriptInfo scriptInfo = new ScriptInfo();
+                    Elravik.Import.Import iImport = new Elravik.Import.Import();
+                    Elravik.Import.ScriptInfo scriptInfo;
                     try
                     {
-                        scriptInfo = _iImport.GetScriptInfo(clipboardText);
+                        scriptInfo = iImport.GetScriptInfo(scriptText);
 
                     }
                     catch (Exception ex)
@@ -534,7 +534,7 @@ namespace DalteRia
                     {
                         Name = scriptInfo.Name,
                         Type = scriptInfo.Type,
-                        Script = clipboardText
+                        Script = scriptText
                     };
                     _imports.Add(newImport);
                     ImportSettingsHandler.SaveSettings(_imports);
@@ -602,7 +602,7 @@ namespace DalteRia
                             if (i != selectedItem.Index && editScriptForm.Script != null)
                             {
                                 Elravik.Import.Import iImport = new Elravik.Import.Import();
-                                ScriptInfo scriptInfo = new ScriptInfo();
+                                ScriptInfo scriptInfo;
                                 try
                                 {
                                     scriptInfo = iImport.GetScriptInfo(editScriptForm.Script);
@@ -626,8 +626,7 @@ namespace DalteRia
                         try
                         {
                             Elravik.Import.Import iImport = new Elravik.Import.Import();
-                            ScriptInfo scriptInfo = new ScriptInfo();
-                            scriptInfo = iImport.GetScriptInfo(editScriptForm.Script ?? string.Empty);
+                            ScriptInfo scriptInfo = iImport.GetScriptInfo(editScriptForm.Script ?? string.Empty);
                             selectedImport.Script = editScriptForm.Script ?? string.Empty;
                             // A new name can move this import to another row when LoadImports
                             // re-sorts.

@@ -174,7 +174,7 @@ namespace DalteRia {
             var importResult = new ImportResult();
 
             //Replace @Period in script with period value
-            string period = toolStripComboBoxPeriod.Text.ToString();
+            string period = toolStripComboBoxPeriod.Text;
             // Replaces every case-sensitive "@Period" with a quoted literal, for example 202403
             // becomes '202403'. Values come only from the fixed yyyyMM list, so no escaping is
             // applied.
@@ -182,7 +182,7 @@ namespace DalteRia {
 
             //Replace entities parameter
             if (toolStripComboBoxEntities.Items.Count > 0) {
-                string entity = toolStripComboBoxEntities.Text.ToString();
+                string entity = toolStripComboBoxEntities.Text;
                 if (_importSetting.ImportType == ImportType.SQL) {
                     // Doubles single quotes for SQL only, so O'Neil becomes 'O''Neil'. API scripts
                     // get the raw value in quotes.

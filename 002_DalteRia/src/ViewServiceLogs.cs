@@ -61,12 +61,11 @@ namespace DalteRia
 
         private void LoadLogs()
         {
-            _logFilesPath = [];
             toolStripComboBoxLogs.Items.Clear();
             var logsPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),
                 AppSettings.ApplicationDataFolder);
             _logFilesPath =
-                Directory.GetFiles(logsPath, $"ServiceLog*.txt").ToList();
+                Directory.GetFiles(logsPath, "ServiceLog*.txt").ToList();
             // Comparing b to a gives descending last-write time, so index 0 is the most recently
             // written log.
             _logFilesPath.Sort((a, b) =>
